@@ -181,7 +181,7 @@ namespace Leader
 
             services.AddSingleton(serviceProvider =>
             {
-                return (ITicketStore)DIActivatorUtilities.CreateInstance<TicketStore>(serviceProvider);
+                return (ITicketStore)ActivatorUtilities.CreateInstance<TicketStore>(serviceProvider);
             });
 
             services.AddTransient<IPrincipal>(service => service
