@@ -3,6 +3,8 @@ using System.Net.Http.Json;
 using System.Security.Claims;
 using Leader;
 using Leader.Services;
+using Microsoft.AspNetCore.Authentication;
+using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Http;
@@ -156,6 +158,15 @@ namespace Security.Tests
 
             var response = await app.GetTestClient().GetAsync("/private");
             Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task StoreKeepsTicketOfPrincipalWithSessionId()
+        {
+            ITicketStore store = new MemoryTicketStore();
+            var ticket = new AuthenticationTicket(new ClaimsPrincipal().SetSessionId("session"), "test");
+
+            Assert.Same(ticket, await store.RetrieveAsync(await store.StoreAsync(ticket)));
         }
     }
 }

@@ -25,6 +25,9 @@ namespace Security.Tests
             Assert.Equal(_users.EncryptPassword("bob", "pw"), _users.GetUser("bob").Password);
             Assert.Empty(_users.GetUserRole("bob"));
             Assert.Null(_users.GetUser("nobody"));
+
+            _users.CreateUser(new RoboticUser { UserName = "Ann", Password = "pw", CreateTime = 1 });
+            Assert.Equal(_users.EncryptPassword("ann", "pw"), _users.GetUser("Ann").Password);
         }
 
         [Fact]

@@ -107,6 +107,7 @@ namespace Leader.Services
 
         public void CreateUser(RoboticUser data)
         {
+            data.UserName = data.UserName.ToLower();
             var conns = ConfigDb.Instance.OpenDb();
             foreach (var db in conns)
             {

@@ -45,9 +45,9 @@ namespace Leader.Services
             {
                 r = Guid.NewGuid().ToString();
                 ticket.Principal.SetSessionId(r);
-                lock (_data)
-                    _data[r] = ticket;
             }
+            lock (_data)
+                _data[r] = ticket;
             return await Task.FromResult(r);
         }
     }
