@@ -165,13 +165,13 @@ namespace Leader.Services
                     {
                         var store = service.GetService<ITicketStore>();
 
-                        var identity = new System.Security.Claims.ClaimsPrincipal(new ClaimsIdentity(CookieAuthenticationDefaults.AuthenticationScheme));
-                        identity.SetUserName(data.UserName);
+                        var principal = new ClaimsPrincipal(new ClaimsIdentity(CookieAuthenticationDefaults.AuthenticationScheme));
+                        principal.SetUserName(data.UserName);
                         foreach (var item in GetUserRole(data.UserName))
                         {
-                            identity.AddRole(item.Role);
+                            principal.AddRole(item.Role);
                         }
-                        var sessionId = await store.StoreAsync(new AuthenticationTicket(identity, CookieAuthenticationDefaults.AuthenticationScheme));
+                        var sessionId = await store.StoreAsync(new AuthenticationTicket(principal, CookieAuthenticationDefaults.AuthenticationScheme));
 
                         var r = await loginModal.InvokeAsync<LoginResponse>("/Login", new { SessionId = sessionId });
                         if (r.Success)

@@ -14,19 +14,19 @@ namespace Leader.Controllers
     {
         [AllowAnonymous]
         [HttpPost("/Login")]
-        public async Task<LoginResponse> Login([FromBody] LoginRequest modal)
+        public async Task<LoginResponse> Login([FromBody] LoginRequest request)
         {
             try
             {
-                if (modal == null)
+                if (request == null)
                 {
                     await this.HttpContext.SignOutAsync();//logout
                     return new LoginResponse { Success = true };
                 }
-                if (!string.IsNullOrEmpty(modal.SessionId))
+                if (!string.IsNullOrEmpty(request.SessionId))
                 {
                     var store = this.HttpContext.RequestServices.GetService<ITicketStore>();
-                    var ticket = await store.RetrieveAsync(modal.SessionId);
+                    var ticket = await store.RetrieveAsync(request.SessionId);
                     if (ticket != null)
                     {
                         await this.HttpContext.SignInAsync(ticket.Principal);
