@@ -43,9 +43,9 @@ namespace Leader.Services
                 var conns = ConfigDb.Instance.OpenDb();
                 foreach (var db in conns)
                 {
-                    var ss = db.Query<RoboticUserRole>($@" select * from  {TableName<RoboticUserRole>.Value} where UserName = @UserName ;  ", new { UserName = username }).ToArray();
+                    var roles = db.Query<RoboticUserRole>($@" select * from  {TableName<RoboticUserRole>.Value} where UserName = @UserName ;  ", new { UserName = username }).ToArray();
 
-                    if (ss.Length == 0 && i == 0 && IsDefaultUserName(username, out var admin, out var dev))//use default user
+                    if (roles.Length == 0 && i == 0 && IsDefaultUserName(username, out var admin, out var dev))//use default user
                     {
                         CreateUserRole(db, new RoboticUserRole { UserName = username, Role = RoboticUserRole.Admin });
                         if (dev)
@@ -53,7 +53,7 @@ namespace Leader.Services
                     }
                     else
                     {
-                        return ss;
+                        return roles;
                     }
                 }
             }
@@ -68,21 +68,21 @@ namespace Leader.Services
                 var conns = ConfigDb.Instance.OpenDb();
                 foreach (var db in conns)
                 {
-                    var ss = db.QueryFirstOrDefault<RoboticUser>($@" select * from {TableName<RoboticUser>.Value} where UserName = @UserName ;  ", new { UserName = username });
-                    if (ss == null && i == 0 && IsDefaultUserName(username, out var admin, out var dev))//use default user
+                    var user = db.QueryFirstOrDefault<RoboticUser>($@" select * from {TableName<RoboticUser>.Value} where UserName = @UserName ;  ", new { UserName = username });
+                    if (user == null && i == 0 && IsDefaultUserName(username, out var admin, out var dev))//use default user
                     {
-                        ss = new RoboticUser
+                        user = new RoboticUser
                         {
                             UserName = admin ? RoboticUser.AdminUserName : RoboticUser.DevUserName,
                             Password = admin ? RoboticUser.AdminPassword : RoboticUser.DevPassword,
                             CreateTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()
                         };
 
-                        CreateUser(db, ss);
+                        CreateUser(db, user);
                     }
                     else
                     {
-                        return ss;
+                        return user;
                     }
                 }
             }

@@ -21,21 +21,21 @@ namespace System
 
                 lock (_values)
                 {
-                    if (_values.TryGetValue(cacheKey, out string z))
-                        return z;
+                    if (_values.TryGetValue(cacheKey, out string id))
+                        return id;
 
                     if (length < 5)
                         length = 5;
 
                     for (int i = 0; i < 100; i++)
                     {
-                        z = RandomValue.GetRandomString(1, "abcdefghijklmnopqrstuvwxyz") +
+                        id = RandomValue.GetRandomString(1, "abcdefghijklmnopqrstuvwxyz") +
                             RandomValue.GetRandomString(length - 1, "abcdefghijklmnopqrstuvwxyz0123456789");
 
-                        if (_values.ContainsValue(z))
+                        if (_values.ContainsValue(id))
                             continue;
 
-                        return _values[cacheKey] = z;
+                        return _values[cacheKey] = id;
                     }
                     return cacheKey.ToString();
                 }
