@@ -169,9 +169,8 @@ namespace Leader
                 })
                 .AddCookie(CookieAuthenticationDefaults.AuthenticationScheme, options =>
                 {
-                    var sp = _services;
                     options.Cookie.Name = scheme;
-                    options.SessionStore = sp.GetService<ITicketStore>();
+                    options.SessionStore = _services.GetService<ITicketStore>();
                     options.Events.OnRedirectToLogin = context =>
                     {
                         context.Response.StatusCode = 401;
