@@ -173,7 +173,7 @@ namespace Leader
                     options.SessionStore = _services.GetService<ITicketStore>();
                     options.Events.OnRedirectToLogin = context =>
                     {
-                        context.Response.StatusCode = 401;
+                        context.Response.StatusCode = StatusCodes.Status401Unauthorized;
                         return Task.CompletedTask;
                     };
                 });

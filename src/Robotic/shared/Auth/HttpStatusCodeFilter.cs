@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 
@@ -21,7 +22,7 @@ namespace Leader.Services
             }
             else
             {
-                context.Result = new StatusCodeResult(500);
+                context.Result = new StatusCodeResult(StatusCodes.Status500InternalServerError);
             }
         }
     }
